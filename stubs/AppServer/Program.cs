@@ -37,22 +37,27 @@ namespace AppServer
       static string Text(object value)
       {
          object[] list = value as object[];
-         return list == null ? Convert.ToString(value) : "{" + string.Join(",", list.Select(Text)) + "}";
+         if (list != null)
+            return "{" + string.Join(", ", list.Select(Text)) + "}";
+         return value is string ? "'" + value + "'" : Convert.ToString(value);
       }
 
       /// <summary>
-      /// Prints the call with its arguments, and refuses it in a session that has not logged in.
+      /// Prints the call with its arguments and returns that text, which most answers are made
+      /// from. A session that has not logged in is refused.
       /// </summary>
-      void Call(string name, params object[] args)
+      string Call(string name, params object[] args)
       {
-         Console.WriteLine(name + "(" + string.Join(", ", args.Select(Text)) + ")");
+         string call = name + "(" + string.Join(", ", args.Select(Text)) + ")";
+         Console.WriteLine(call);
          if (user == null && name != "ProgramLogin")
             throw new FaultException(name + ": the session has not logged in");
+         return call;
       }
 
       public int ProgramLogin(object[] pDataIN, out object[] pDataOUT, out string pStError)
       {
-         Call("ProgramLogin", pDataIN);
+         Call("ProgramLogin", (object)pDataIN);
          string name = Convert.ToString(pDataIN[0]);
          pDataOUT = new object[] { name };
          if (name == "")
@@ -74,15 +79,13 @@ namespace AppServer
 
       public object AS_GetRecords(string ProviderName, int Count, out int RecsOut, int Options, string CommandText, ref object[] Params, ref object OwnerData)
       {
-         Call("AS_GetRecords", ProviderName, Count, Options, CommandText, Params, OwnerData);
          RecsOut = Count;
-         return Encoding.UTF8.GetBytes(ProviderName + ";" + CommandText + ";" + Text(Params));
+         return Encoding.UTF8.GetBytes(Call("AS_GetRecords", ProviderName, Count, Options, CommandText, Params, OwnerData));
       }
 
       public object AS_DataRequest(string ProviderName, object[] Data)
       {
-         Call("AS_DataRequest", ProviderName, Data);
-         return ProviderName + ";" + Text(Data);
+         return Call("AS_DataRequest", ProviderName, Data);
       }
 
       public object AS_GetProviderNames()
@@ -93,25 +96,23 @@ namespace AppServer
 
       public object AS_GetParams(string ProviderName, ref object OwnerData)
       {
-         Call("AS_GetParams", ProviderName, OwnerData);
-         return ProviderName + ";" + Text(OwnerData);
+         return Call("AS_GetParams", ProviderName, OwnerData);
       }
 
       public object AS_RowRequest(string ProviderName, object Row, int RequestType, ref object OwnerData)
       {
-         Call("AS_RowRequest", ProviderName, Row, RequestType, OwnerData);
-         return ProviderName + ";" + Text(Row) + ";" + RequestType;
+         return Call("AS_RowRequest", ProviderName, Row, RequestType, OwnerData);
       }
 
       public void AS_Execute(string ProviderName, string CommandText, ref object Params, ref object OwnerData)
       {
-         Call("AS_Execute", ProviderName, CommandText, Params, OwnerData);
-         Params = ProviderName + ";" + CommandText + ";" + Text(Params);
+         Params = Call("AS_Execute", ProviderName, CommandText, Params, OwnerData);
+         OwnerData = ProviderName;
       }
 
       public int Generic(object[] pDataIN, out object[] pDataOUT)
       {
-         Call("Generic", pDataIN);
+         Call("Generic", (object)pDataIN);
          pDataOUT = pDataIN;
          return pDataIN.Length;
       }
@@ -135,18 +136,18 @@ namespace AppServer
 
       public int GenerarRMT(object[] pDataIN)
       {
-         Call("GenerarRMT", pDataIN);
+         Call("GenerarRMT", (object)pDataIN);
          return pDataIN.Length;
       }
 
       public void AsignaEmpresa(object[] pDataIN)
       {
-         Call("AsignaEmpresa", pDataIN);
+         Call("AsignaEmpresa", (object)pDataIN);
       }
 
       public int EjecutarSQL(object[] pDataIN, out object[] pDataOUT, out string pStError)
       {
-         Call("EjecutarSQL", pDataIN);
+         Call("EjecutarSQL", (object)pDataIN);
          pDataOUT = pDataIN;
          pStError = "";
          return pDataIN.Length;
