@@ -17,6 +17,7 @@ namespace Tests
    /// </summary>
    public class KAcPaorgTests : IDisposable
    {
+      static readonly string[] providers = { "Empleados", "Nomina" };
       readonly int port;
       ServiceHost host;
       readonly StringWriter output = new StringWriter();
@@ -29,7 +30,7 @@ namespace Tests
          port = ((IPEndPoint)free.LocalEndpoint).Port;
          free.Stop();
          Console.SetOut(output);
-         host = AppServer.Service.Start(port, new[] { "Empleados", "Nomina" });
+         host = AppServer.Service.Start(port, providers);
          client.Set_Appserver("localhost:" + port, "KAcPaorgWCF");
       }
 
@@ -39,16 +40,16 @@ namespace Tests
          host.Abort();
       }
 
-      int Login(KAcPaorg server, string user, out object dataOut, out string error)
+      int Login(string user, out object dataOut, out string error)
       {
-         return server.ProgramLogin(new object[] { user, "secret" }, out dataOut, out error);
+         return client.ProgramLogin(new object[] { user, "secret" }, out dataOut, out error);
       }
 
       void Login()
       {
          object dataOut;
          string error;
-         Assert.Equal(0, Login(client, "ana", out dataOut, out error));
+         Assert.Equal(0, Login("ana", out dataOut, out error));
       }
 
       /// <summary>
@@ -57,7 +58,7 @@ namespace Tests
       void DropSession()
       {
          host.Abort();
-         host = AppServer.Service.Start(port, new[] { "Empleados", "Nomina" });
+         host = AppServer.Service.Start(port, providers);
       }
 
       [Fact]
@@ -76,10 +77,10 @@ namespace Tests
       {
          object dataOut;
          string error;
-         Assert.Equal(0, Login(client, "ana", out dataOut, out error));
+         Assert.Equal(0, Login("ana", out dataOut, out error));
          Assert.Equal(new object[] { "ana" }, (object[])dataOut);
          Assert.Equal("", error);
-         Assert.Equal(1, Login(client, "", out dataOut, out error));
+         Assert.Equal(1, Login("", out dataOut, out error));
          Assert.Equal("Login refused: no user", error);
       }
 
