@@ -57,6 +57,8 @@ namespace KAcPaorgBD
       {   
          g_valueA=valueA;
          g_valueB=valueB;
+         if (com != null)
+            ((IClientChannel)com).Abort();
          com = new ServiceWrapper<ServiceReference.IAppServerWcf>(valueA,valueB).Channel;
       }
 
@@ -87,13 +89,10 @@ namespace KAcPaorgBD
             return rt;
 
          }
-         catch (TimeoutException)
+         catch (TimeoutException ex)
          {
-               InicializaServer();
-               object rt=com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount,ref OwnerData);
-               if (rt == null)
-                  return DBNull.Value;
-               return rt;
+            // Not retried: the server may have applied the delta already.
+            throw new COMException(ex.GetType().FullName + Message);
          }
          catch(Exception ex)
          {
@@ -332,11 +331,11 @@ namespace KAcPaorgBD
             }
             catch (TimeoutException ex)
             {
-                // A timeout is not thrown. It returns 0 with the timeout text in p_txtError and 0
-                // in p_data_out.
+                // A timeout is not thrown. It returns -1, a failed login, with the timeout text in
+                // p_txtError and 0 in p_data_out.
                 p_data_out = 0;
                 p_txtError = ex.Message;
-                return 0;
+                return -1;
             }
             catch(Exception ex)
             {

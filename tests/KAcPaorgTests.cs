@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using System.Net;
+using System.Threading;
+using System.Reflection;
 using System.Text;
 using System.Net.Sockets;
 using System.ServiceModel;
@@ -20,7 +22,7 @@ namespace Tests
       static readonly string[] providers = { "Empleados", "Nomina" };
       readonly int port;
       ServiceHost host;
-      readonly StringWriter output = new StringWriter();
+      readonly HeldWriter output = new HeldWriter();
       readonly KAcPaorg client = new KAcPaorg();
 
       public KAcPaorgTests()
@@ -38,6 +40,33 @@ namespace Tests
       {
          client.Dispose();
          host.Abort();
+      }
+
+      /// <summary>
+      /// Keeps what the stand-in prints. When Hold is set, the stand-in's next call is held that
+      /// long after it has been printed, that is after the server has taken it.
+      /// </summary>
+      class HeldWriter : StringWriter
+      {
+         public int Hold;
+
+         public override void WriteLine(string value)
+         {
+            base.WriteLine(value);
+            Thread.Sleep(Hold);
+            Hold = 0;
+         }
+      }
+
+      /// <summary>
+      /// Makes the client's channel give up on a call after one second, while the stand-in holds
+      /// its next call for two.
+      /// </summary>
+      void HoldNextCall()
+      {
+         object com = typeof(KAcPaorg).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(client);
+         ((IContextChannel)com).OperationTimeout = TimeSpan.FromSeconds(1);
+         output.Hold = 2000;
       }
 
       int Login(string user, out object dataOut, out string error)
@@ -82,6 +111,8 @@ namespace Tests
          Assert.Equal("", error);
          Assert.Equal(1, Login("", out dataOut, out error));
          Assert.Equal("Login refused: no user", error);
+         HoldNextCall();
+         Assert.NotEqual(0, Login("ana", out dataOut, out error));
       }
 
       [Fact]
@@ -137,6 +168,10 @@ namespace Tests
          object owner = "o";
          Assert.Equal(DBNull.Value, client.AS_ApplyUpdates("Empleados", "delta", 0, out errorCount, ref owner));
          Assert.Equal(0, errorCount);
+         HoldNextCall();
+         COMException ex = Assert.Throws<COMException>(() => client.AS_ApplyUpdates("Empleados", "delta", 0, out errorCount, ref owner));
+         Assert.EndsWith("El tiempo de inactividad ha sido superado, por favor ingrese nuevamente", ex.Message);
+         Assert.Equal(2, output.ToString().Split(new[] { "AS_ApplyUpdates" }, StringSplitOptions.None).Length - 1);
       }
 
       [Fact]
