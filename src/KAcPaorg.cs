@@ -26,11 +26,11 @@ namespace KAcPaorgBD
       object g_data_out;
       string g_Txterror;
       /// <summary>
-      /// Kept with g_valueB so InicializaServer can build a replacement channel with the same
+      /// Kept with g_service so InicializaServer can build a replacement channel with the same
       /// arguments.
       /// </summary>
-      string g_valueA;
-      string g_valueB;
+      string g_server;
+      string g_service;
 
       public KAcPaorg()
       {
@@ -44,19 +44,20 @@ namespace KAcPaorgBD
       void InicializaServer()
       {
          // The channel has to be replaced first, because ProgramLogin sends on com.
-         Set_Appserver(g_valueA,g_valueB);
+         Set_Appserver(g_server,g_service);
          if (this.ProgramLogin(g_data_in,out g_data_out,out g_Txterror)!=0)
             throw new COMException(g_Txterror);
       }
 
       /// <summary>
       /// Must be called before any other member, since all of them use com. Calling it again
-      /// replaces the channel and drops the previous session.
+      /// replaces the channel and drops the previous session. valueA is the app server (host:port)
+      /// and valueB the service on it.
       /// </summary>
       public void Set_Appserver(string valueA, string valueB)
       {   
-         g_valueA=valueA;
-         g_valueB=valueB;
+         g_server=valueA;
+         g_service=valueB;
          if (com != null)
             ((IClientChannel)com).Abort();
          com = new ServiceWrapper<ServiceReference.IAppServerWcf>(valueA,valueB).Channel;
