@@ -461,8 +461,7 @@ namespace KAcPaorgBD
          try
          {
             object[] data_in = (object[])pDataIN;
-            int i = com.GenerarRMT(data_in);
-            return i;
+            return com.GenerarRMT(data_in);
          }
          catch (FaultException ex)
          {
@@ -529,21 +528,19 @@ namespace KAcPaorgBD
             // The retry resends the same input after logging in again.
             InicializaServer();
 
-            object[] data_in1 = (object[])pDataIN;
-            object[] data_out1;
-            int i1 = com.EjecutarSQL(data_in1 , out data_out1 , out pStError);
-            pDataOUT = data_out1;
-            return i1;
+            data_in = (object[])pDataIN;
+            i = com.EjecutarSQL(data_in , out data_out , out pStError);
+            pDataOUT = data_out;
+            return i;
          }
          catch (TimeoutException)
          {
             InicializaServer();
 
-            object[] data_in2 = (object[])pDataIN;
-            object[] data_out2;
-            int i2 = com.EjecutarSQL(data_in2 , out data_out2 , out pStError);
-            pDataOUT = data_out2;
-            return i2;
+            data_in = (object[])pDataIN;
+            i = com.EjecutarSQL(data_in , out data_out , out pStError);
+            pDataOUT = data_out;
+            return i;
          }
          catch (Exception ex)
          {
